@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 
 
 namespace Valmerix.Si114x.PT {
@@ -199,6 +200,162 @@ namespace Valmerix.Si114x.PT {
         public byte History {
             get { return Chip.ALS_HISTORY; }
             set { Chip.ALS_HISTORY = value; }
+        }
+    }
+
+    /// <summary>
+    /// One interrupt sample: IRQ_STATUS and the six data channels, in the order the bus library
+    /// fills them.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class IRQ_SAMPLE {
+        public byte IRQ_STATUS;
+        public UInt16 ALS_VIS_DATA;
+        public UInt16 ALS_IR_DATA;
+        public UInt16 PS1_DATA;
+        public UInt16 PS2_DATA;
+        public UInt16 PS3_DATA;
+        public UInt16 AUX_DATA;
+    }
+
+    public class Proximity {
+        Si114x Chip;
+        int channel;
+
+        // group constructor
+        public Proximity(Si114x Chip, int channel) {
+            this.Chip = Chip;
+            this.channel = channel;
+        }
+
+        public Boolean Enabled {
+            // Channels 1, 2 and 3 are the CHLIST bits EN_PS1, EN_PS2 and EN_PS3. The other
+            // channel bits are left unchanged.
+            get { return ((Chip.CHLIST & (1 << (channel - 1))) != 0); }
+            set {
+                if (value == true) {
+                    Chip.CHLIST = (byte)(Chip.CHLIST | (1 << (channel - 1)));
+                } else {
+                    Chip.CHLIST = (byte)(Chip.CHLIST & ~(1 << (channel - 1)));
+                }
+            }
+        }
+
+        public byte Input {
+            get {
+                if (channel == 1) {
+                    return Chip.PS1_ADCMUX;
+                } else if (channel == 2) {
+                    return Chip.PS2_ADCMUX;
+                }
+                return Chip.PS3_ADCMUX;
+            }
+            set {
+                if (channel == 1) {
+                    Chip.PS1_ADCMUX = value;
+                } else if (channel == 2) {
+                    Chip.PS2_ADCMUX = value;
+                } else {
+                    Chip.PS3_ADCMUX = value;
+                }
+            }
+        }
+
+        public UInt16 Data {
+            get {
+                if (channel == 1) {
+                    return Chip.PS1_DATA;
+                } else if (channel == 2) {
+                    return Chip.PS2_DATA;
+                }
+                return Chip.PS3_DATA;
+            }
+            set {
+                if (channel == 1) {
+                    Chip.PS1_DATA = value;
+                } else if (channel == 2) {
+                    Chip.PS2_DATA = value;
+                } else {
+                    Chip.PS3_DATA = value;
+                }
+            }
+        }
+
+        public UInt16 Threshold {
+            get {
+                if (channel == 1) {
+                    return Chip.PS1_TH;
+                } else if (channel == 2) {
+                    return Chip.PS2_TH;
+                }
+                return Chip.PS3_TH;
+            }
+            set {
+                if (channel == 1) {
+                    Chip.PS1_TH = value;
+                } else if (channel == 2) {
+                    Chip.PS2_TH = value;
+                } else {
+                    Chip.PS3_TH = value;
+                }
+            }
+        }
+    }
+
+    public class Visible {
+        Si114x Chip;
+
+        // group constructor
+        public Visible(Si114x Chip) {
+            this.Chip = Chip;
+        }
+
+        public Boolean Enabled {
+            get { return ((Chip.CHLIST & 0x10) != 0); }
+            set {
+                if (value == true) {
+                    Chip.CHLIST = (byte)(Chip.CHLIST | 0x10);
+                } else {
+                    Chip.CHLIST = (byte)(Chip.CHLIST & ~0x10);
+                }
+            }
+        }
+
+        public UInt16 Data {
+            get { return Chip.ALS_VIS_DATA; }
+            set { Chip.ALS_VIS_DATA = value; }
+        }
+
+        public byte Recovery {
+            get { return Chip.ALS_VIS_ADC_COUNTER; }
+            set { Chip.ALS_VIS_ADC_COUNTER = value; }
+        }
+
+        public byte Gain {
+            get { return Chip.ALS_VIS_ADC_GAIN; }
+            set { Chip.ALS_VIS_ADC_GAIN = value; }
+        }
+
+        public Boolean HighSignalRange {
+            get { return ((Chip.ALS_VIS_ADC_MISC & 0x20) != 0); }
+            set {
+                if (value == true) {
+                    Chip.ALS_VIS_ADC_MISC = (byte)(Chip.ALS_VIS_ADC_MISC | 0x20);
+                } else {
+                    Chip.ALS_VIS_ADC_MISC = (byte)(Chip.ALS_VIS_ADC_MISC & ~0x20);
+                }
+            }
+        }
+
+        public Boolean HighSensitivity {
+            get { return ((Chip.ALS_ENCODING & 0x10) != 0); }
+            set {
+                if (value == true) {
+                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING | 0x10);
+                } else {
+                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING & ~0x10);
+                }
+            }
         }
     }
 
