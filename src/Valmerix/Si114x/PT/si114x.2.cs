@@ -1102,9 +1102,8 @@ namespace Valmerix.Si114x.PT
                 while (Text.StartsWith("#") || Text == "")
                 {
                     Text = reader.ReadLine();
+                    lineCount++;
                 }
-                // lineCount counts only the signature line, not the skipped lines, so line numbers
-                // in later errors can be lower than the real line in the file.
                 lineCount++;
 
                 // One trailing "h" suffix is optional, and the digits are read as hex. "1140h" and
