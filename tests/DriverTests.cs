@@ -14,9 +14,9 @@ namespace Tests
     public class DriverTests
     {
         [DllImport("Si114x_PGM_Toolkit.dll")]
-        static extern short PT_i2c_smbus_read_byte_data(int device_handle, byte command);
+        internal static extern short PT_i2c_smbus_read_byte_data(int device_handle, byte command);
         [DllImport("Si114x_PGM_Toolkit.dll")]
-        static extern short PT_i2c_smbus_write_byte_data(int device_handle, byte command, byte data);
+        internal static extern short PT_i2c_smbus_write_byte_data(int device_handle, byte command, byte data);
 
         // Puts the chip back to power-on, makes it the given part, and opens it.
         static Si114x Open(int handle = 1, byte part = Si114x.PART_SI1145)
