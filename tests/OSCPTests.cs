@@ -13,12 +13,14 @@ namespace Tests
     {
         const byte MEAS_RATE = 0x08;
 
-        // Shows a new main window on a chip at power-on.
-        static Form1 Show()
+        // Shows a new main window on a chip at power-on with the given MEAS_RATE.
+        static Form1 Show(byte measRate = 0)
         {
             DriverTests.PT_i2c_smbus_write_byte_data(0, 0x18, Si114x._RESET);
+            DriverTests.PT_i2c_smbus_write_byte_data(0, MEAS_RATE, measRate);
             Form1 form = new Form1();
             form.Show();
+            Application.DoEvents();
             Application.DoEvents();
             return form;
         }
@@ -70,18 +72,16 @@ namespace Tests
         }
 
         [Fact]
-        public void ValueThatNoPresetHoldsShowsItsHex()
+        public void ShownWindowShowsTheChipValuesAsPresetOrHex()
         {
-            using (Form1 form = Show())
+            using (Form1 form = Show(0x55))
             {
-                OSCP_ComboBox comboBox = MeasRate(form);
+                Assert.Equal(ComboBoxStyle.DropDown, MeasRate(form).DropDownStyle);
+                Assert.Equal("0x55", MeasRate(form).Text);
+                Assert.Equal("Gain / 1", form.Controls.OfType<OSCP_ComboBox>().Last().Text);
 
-                comboBox.Value = 0x55;
-                Application.DoEvents();
-
-                Assert.Equal(6, comboBox.SelectedIndex);
-                Assert.Equal("0x55", comboBox.Text);
-                Assert.Equal(0x55, DriverTests.PT_i2c_smbus_read_byte_data(0, MEAS_RATE));
+                MeasRate(form).Value = Si114x.MEAS_RATE_496MS;
+                Assert.Equal("496 ms", MeasRate(form).Text);
             }
         }
 
