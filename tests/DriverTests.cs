@@ -17,6 +17,8 @@ namespace Tests
         internal static extern short PT_i2c_smbus_read_byte_data(int device_handle, byte command);
         [DllImport("Si114x_PGM_Toolkit.dll")]
         internal static extern short PT_i2c_smbus_write_byte_data(int device_handle, byte command, byte data);
+        [DllImport("Si114x_PGM_Toolkit.dll")]
+        internal static extern short PT_si114x_irq_queue_pop(int device_handle, [In, MarshalAs(UnmanagedType.LPStruct)] IRQ_SAMPLE sample);
 
         // Puts the chip back to power-on, makes it the given part, and opens it.
         static Si114x Open(int handle = 1, byte part = Si114x.PART_SI1145)
@@ -343,6 +345,31 @@ namespace Tests
             Thread.Sleep(50);
 
             Assert.Equal(new int[] { (Si114x.PS1_INT | Si114x.PS3_INT) << 16 | 0x0102, Si114x.ALS_INT << 16 | 0x0102 }, seen);
+        }
+
+        [Fact]
+        public void StoppingInterruptsWhileTheHandlerRunsDrainsTheQueue()
+        {
+            Si114x chip = Open();
+            chip.CHLIST = Si114x.EN_PS1;
+            ManualResetEvent handling = new ManualResetEvent(false);
+            int handled = 0;
+
+            chip.StartInterrupts(delegate (IRQ_SAMPLE sample) {
+                Interlocked.Increment(ref handled);
+                handling.Set();
+                Thread.Sleep(100);
+            });
+            chip.PS_FORCE();
+            Assert.True(handling.WaitOne(2000));
+            chip.PS_FORCE();
+            chip.PS_FORCE();
+            chip.StopInterrupts();
+
+            // The test host keeps running when a thread throws; a sample left behind shows that
+            // the polling thread died.
+            Assert.Equal(1, handled);
+            Assert.NotEqual(Si114x.NO_ERROR, PT_si114x_irq_queue_pop(1, new IRQ_SAMPLE()));
         }
 
         [Fact]

@@ -2963,7 +2963,9 @@ namespace Valmerix.Si114x.PT
                 // Get the next entry from the queue
                 while (PT_si114x_irq_queue_pop(Handle, sample) == NO_ERROR)
                 {
-                    InterruptHandler(sample);
+                    // StopInterrupts may clear the handler at any time, so it is read once here. A
+                    // sample popped after that is dropped.
+                    InterruptHandler?.Invoke(sample);
                 }
                 // Give up timeslice
                 Thread.Sleep(0);
