@@ -1264,10 +1264,16 @@ namespace Valmerix.Si114x.PT
                 }
             }
 
-            // Unlike the text path, bytes are read straight into the live caches. The count passed
-            // is the same range that SaveCacheBinary wrote.
-            reader.Read(RegisterCache, RegisterCache_StartIndexSaved, RegisterCache_NumBytesSaved);
-            reader.Read(ParameterCache, ParameterCache_StartIndexSaved, ParameterCache_NumBytesSaved);
+            // As in the text path, the bytes are read into temporary arrays first, so a file shorter
+            // than the range that SaveCacheBinary wrote leaves the caches and the device unchanged.
+            byte[] RegisterCache_TEMP = reader.ReadBytes(RegisterCache_NumBytesSaved);
+            byte[] ParameterCache_TEMP = reader.ReadBytes(ParameterCache_NumBytesSaved);
+            if (RegisterCache_TEMP.Length != RegisterCache_NumBytesSaved || ParameterCache_TEMP.Length != ParameterCache_NumBytesSaved)
+            {
+                throw new IOException("Invalid configuration file");
+            }
+            Buffer.BlockCopy(RegisterCache_TEMP, 0, RegisterCache, RegisterCache_StartIndexSaved, RegisterCache_NumBytesSaved);
+            Buffer.BlockCopy(ParameterCache_TEMP, 0, ParameterCache, ParameterCache_StartIndexSaved, ParameterCache_NumBytesSaved);
 
             // Closing the reader also closes the caller's stream.
             reader.Close();
