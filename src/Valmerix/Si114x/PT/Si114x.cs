@@ -1050,11 +1050,11 @@ namespace Valmerix.Si114x.PT
             // write header
             if (HasUV == true)
             {
-                writer.Write((UInt16)SIGNATURE_UV);
+                writer.Write(SIGNATURE_UV);
             }
             else
             {
-                writer.Write((UInt16)SIGNATURE);
+                writer.Write(SIGNATURE);
             }
             // Write the register and parameter caches to the file
             writer.Write(RegisterCache, RegisterCache_StartIndexSaved, RegisterCache_NumBytesSaved);
