@@ -2629,11 +2629,11 @@ namespace Valmerix.Si114x.PT
             {
                 Running = true;
             }
-            // Bit 0x80 of the response marks an error. Writing 0x00 issues a NOP to the chip
-            // before the exception is thrown.
+            // Bit 0x80 of the response marks an error. A NOP is written to the chip before the
+            // exception is thrown.
             if ((LastResponse & ERROR) != 0)
             {
-                COMMAND = 0x00;
+                COMMAND = _NOP;
                 throw new IOException("Command error");
             }
 
