@@ -89,23 +89,23 @@ namespace Valmerix.Si114x.PT {
             set { Chip.PS_ADC_GAIN = value; }
         }
         public bool HighSignalRange {
-            get { return ((Chip.PS_ADC_MISC & 0x20) != 0); }
+            get { return ((Chip.PS_ADC_MISC & Si114x.RANGE_HIGH) != 0); }
             set {
                 if (value == true) {
-                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC | 0x20);
+                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC | Si114x.RANGE_HIGH);
                 } else {
-                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC & ~0x20);
+                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC & ~Si114x.RANGE_HIGH);
                 }
             }
         }
         public bool RawMode {
-            // The register bit is inverted here: a cleared bit 0x04 means raw mode.
-            get { return ((Chip.PS_ADC_MISC & 0x04) == 0); }
+            // The register bit is inverted here: a cleared PS_MODE_NORM bit means raw mode.
+            get { return ((Chip.PS_ADC_MISC & Si114x.PS_MODE_NORM) == 0); }
             set {
                 if (value == true) {
-                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC & ~0x04);
+                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC & ~Si114x.PS_MODE_NORM);
                 } else {
-                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC | 0x04);
+                    Chip.PS_ADC_MISC = (byte)(Chip.PS_ADC_MISC | Si114x.PS_MODE_NORM);
                 }
             }
         }
@@ -311,12 +311,12 @@ namespace Valmerix.Si114x.PT {
         }
 
         public Boolean Enabled {
-            get { return ((Chip.CHLIST & 0x10) != 0); }
+            get { return ((Chip.CHLIST & Si114x.EN_ALS_VIS) != 0); }
             set {
                 if (value == true) {
-                    Chip.CHLIST = (byte)(Chip.CHLIST | 0x10);
+                    Chip.CHLIST = (byte)(Chip.CHLIST | Si114x.EN_ALS_VIS);
                 } else {
-                    Chip.CHLIST = (byte)(Chip.CHLIST & ~0x10);
+                    Chip.CHLIST = (byte)(Chip.CHLIST & ~Si114x.EN_ALS_VIS);
                 }
             }
         }
@@ -337,23 +337,23 @@ namespace Valmerix.Si114x.PT {
         }
 
         public Boolean HighSignalRange {
-            get { return ((Chip.ALS_VIS_ADC_MISC & 0x20) != 0); }
+            get { return ((Chip.ALS_VIS_ADC_MISC & Si114x.RANGE_HIGH) != 0); }
             set {
                 if (value == true) {
-                    Chip.ALS_VIS_ADC_MISC = (byte)(Chip.ALS_VIS_ADC_MISC | 0x20);
+                    Chip.ALS_VIS_ADC_MISC = (byte)(Chip.ALS_VIS_ADC_MISC | Si114x.RANGE_HIGH);
                 } else {
-                    Chip.ALS_VIS_ADC_MISC = (byte)(Chip.ALS_VIS_ADC_MISC & ~0x20);
+                    Chip.ALS_VIS_ADC_MISC = (byte)(Chip.ALS_VIS_ADC_MISC & ~Si114x.RANGE_HIGH);
                 }
             }
         }
 
         public Boolean HighSensitivity {
-            get { return ((Chip.ALS_ENCODING & 0x10) != 0); }
+            get { return ((Chip.ALS_ENCODING & Si114x.ALS_VIS_ALIGN) != 0); }
             set {
                 if (value == true) {
-                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING | 0x10);
+                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING | Si114x.ALS_VIS_ALIGN);
                 } else {
-                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING & ~0x10);
+                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING & ~Si114x.ALS_VIS_ALIGN);
                 }
             }
         }
@@ -368,14 +368,13 @@ namespace Valmerix.Si114x.PT {
         }
 
         public Boolean Enabled {
-            // Bit 0x20 of CHLIST selects the infrared channel and 0x40 the auxiliary channel. The
-            // other channel bits are left unchanged.
-            get { return ((Chip.CHLIST & 0x20) != 0); }
+            // The other channel bits of CHLIST are left unchanged.
+            get { return ((Chip.CHLIST & Si114x.EN_ALS_IR) != 0); }
             set {
                 if (value == true) {
-                    Chip.CHLIST = (byte)(Chip.CHLIST | 0x20);
+                    Chip.CHLIST = (byte)(Chip.CHLIST | Si114x.EN_ALS_IR);
                 } else {
-                    Chip.CHLIST = (byte)(Chip.CHLIST & ~0x20);
+                    Chip.CHLIST = (byte)(Chip.CHLIST & ~Si114x.EN_ALS_IR);
                 }
             }
         }
@@ -401,23 +400,23 @@ namespace Valmerix.Si114x.PT {
         }
 
         public Boolean HighSignalRange {
-            get { return ((Chip.ALS_IR_ADC_MISC & 0x20) != 0); }
+            get { return ((Chip.ALS_IR_ADC_MISC & Si114x.RANGE_HIGH) != 0); }
             set {
                 if (value == true) {
-                    Chip.ALS_IR_ADC_MISC = (byte)(Chip.ALS_IR_ADC_MISC | 0x20);
+                    Chip.ALS_IR_ADC_MISC = (byte)(Chip.ALS_IR_ADC_MISC | Si114x.RANGE_HIGH);
                 } else {
-                    Chip.ALS_IR_ADC_MISC = (byte)(Chip.ALS_IR_ADC_MISC & ~0x20);
+                    Chip.ALS_IR_ADC_MISC = (byte)(Chip.ALS_IR_ADC_MISC & ~Si114x.RANGE_HIGH);
                 }
             }
         }
 
         public Boolean HighSensitivity {
-            get { return ((Chip.ALS_ENCODING & 0x20) != 0); }
+            get { return ((Chip.ALS_ENCODING & Si114x.ALS_IR_ALIGN) != 0); }
             set {
                 if (value == true) {
-                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING | 0x20);
+                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING | Si114x.ALS_IR_ALIGN);
                 } else {
-                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING & ~0x20);
+                    Chip.ALS_ENCODING = (byte)(Chip.ALS_ENCODING & ~Si114x.ALS_IR_ALIGN);
                 }
             }
         }
@@ -432,12 +431,12 @@ namespace Valmerix.Si114x.PT {
         }
 
         public Boolean Enabled {
-            get { return ((Chip.CHLIST & 0x40) != 0); }
+            get { return ((Chip.CHLIST & Si114x.EN_AUX) != 0); }
             set {
                 if (value == true) {
-                    Chip.CHLIST = (byte)(Chip.CHLIST | 0x40);
+                    Chip.CHLIST = (byte)(Chip.CHLIST | Si114x.EN_AUX);
                 } else {
-                    Chip.CHLIST = (byte)(Chip.CHLIST & ~0x40);
+                    Chip.CHLIST = (byte)(Chip.CHLIST & ~Si114x.EN_AUX);
                 }
             }
         }
